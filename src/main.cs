@@ -2346,7 +2346,7 @@ public class main : MonoBehaviour
     }
 
     public void OnClickWhitechargerForward() {
-        if (whitechargerphase < 4) {
+        if (whitechargerphase < 2) {
             RestoreSifMats();
             whitechargerphase++;
             UpdateSif();
