@@ -129,6 +129,10 @@ public static class Scenes
             t.transform.SetParent(Root(TranslMenus[i]).transform);
         }
 
+        GameObject target = Root("ObjectTarget");
+        target.AddComponent<ObjectTargetBehaviour>().TrackableName = ProductTarget;
+        target.AddComponent<productdetected>().pleasescantargettext = Root("pleasescantargettext");
+
         foreach (string h in Hidden)
             Root(h).SetActive(false);
         return m;
