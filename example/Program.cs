@@ -18,7 +18,7 @@ public static class Program
     {
         string scene = args.Length > 0 ? args[0] : "sif413";
         Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "persistent")).FullName;
-        Application.temporaryCachePath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vup-cache")).FullName;
+        Application.temporaryCachePath = Directory.CreateTempSubdirectory("vup-cache").FullName;
         bool quit = false;
         Application.quitting += () => quit = true;
         if (scene == "vup")
@@ -170,7 +170,7 @@ public static class Program
             Dictionary<(GameObject, string), string> now = Read();
             foreach (var kv in now)
                 if (!last.TryGetValue(kv.Key, out string was) || was != kv.Value)
-                    Console.WriteLine(prefix + (kv.Key.Item1 == null ? "" : Path(kv.Key.Item1.transform)) + (kv.Key.Item2.Length > 0 ? " " + kv.Key.Item2 : "") + ": " + kv.Value);
+                    Console.WriteLine(prefix + (kv.Key.Item1 == null ? kv.Key.Item2 : Path(kv.Key.Item1.transform) + (kv.Key.Item2.Length > 0 ? " " + kv.Key.Item2 : "")) + ": " + kv.Value);
             last = now;
         }
     }
