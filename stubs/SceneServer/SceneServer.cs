@@ -230,9 +230,7 @@ public class SceneServer
     public static byte[] Delta(int i, State s) => Record((uint)i | 0x80000000u, w =>
     {
         w.Write((ushort)0x3FFF);
-        w.Write(-s.X); w.Write(s.Y); w.Write(s.Z);
-        double h = s.Yaw * Math.PI / 360;
-        w.Write(0f); w.Write((float)Math.Sin(h)); w.Write(0f); w.Write(-(float)Math.Cos(h));
+        Pose(w, s, false);
         w.Write(s.Parent);
         w.Write(0f); w.Write(0f); w.Write(0f);
         byte[] first = new byte[32];
