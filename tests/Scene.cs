@@ -28,15 +28,7 @@ static class Scene
 
     public static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).GetValue(o);
 
-    public static void Frames(int ms)
-    {
-        Stopwatch sw = Stopwatch.StartNew();
-        do
-        {
-            Host.Frame();
-            Thread.Sleep(10);
-        } while (sw.ElapsedMilliseconds < ms);
-    }
+    public static void Frames(int ms) => Seen(ms, () => "");
 
     /// <summary>The values seen frame after frame for that long.</summary>
     public static string[] Seen(int ms, System.Func<string> look)

@@ -1,5 +1,5 @@
 // Replacement for the OBJ loader plug-in, as changed for the scene server: reads a Wavefront .obj ("o", "v",
-// "vt", "f", "mtllib", "usemtl") and the diffuse colour ("Kd", "d") of its .mtl, and the server's own lines
+// "f", "mtllib", "usemtl") and the diffuse colour ("Kd", "d") of its .mtl, and the server's own lines
 // "vup parent N", "vup dyntex ID WIDTH HEIGHT", "vup xparent N", "vup visible N", "vup switch N".
 using System;
 using System.Collections.Generic;
@@ -17,8 +17,6 @@ public class OBJLoader
     public static GameObject LoadOBJFile(string fn, ref int parent, ref string name, ref int dyntex, ref int xparent, ref int visible, ref int switchcollider)
     {
         List<Vector3> v = new List<Vector3>(), verts = new List<Vector3>();
-        List<Vector2> vt = new List<Vector2>(), uvs = new List<Vector2>();
-        List<int> tris = new List<int>();
         Dictionary<string, Color> colours = new Dictionary<string, Color>();
         Color colour = Color.white;
         Texture2D texture = null;
@@ -32,20 +30,12 @@ public class OBJLoader
             {
                 case "o": objname = w[1]; break;
                 case "v": v.Add(new Vector3(F(w[1]), F(w[2]), F(w[3]))); break;
-                case "vt": vt.Add(new Vector2(F(w[1]), F(w[2]))); break;
                 case "mtllib": ReadMtl(Path.Combine(Path.GetDirectoryName(fn), w[1]), colours); break;
                 case "usemtl": if (!colours.TryGetValue(w[1], out colour)) throw new InvalidDataException("unknown material " + w[1]); break;
                 case "f":
-                    // A polygon is cut into a fan of triangles; each corner is "v", "v/vt" or "v/vt/vn".
-                    int first = verts.Count;
+                    // Each corner is "v", "v/vt" or "v/vt/vn"; only its position is kept.
                     for (int i = 1; i < w.Length; i++)
-                    {
-                        string[] ix = w[i].Split('/');
-                        verts.Add(v[Index(ix[0], v.Count)]);
-                        uvs.Add(ix.Length > 1 && ix[1].Length > 0 ? vt[Index(ix[1], vt.Count)] : new Vector2(0, 0));
-                        if (i >= 3)
-                            tris.AddRange(new[] { first, verts.Count - 2, verts.Count - 1 });
-                    }
+                        verts.Add(v[Index(w[i].Split('/')[0], v.Count)]);
                     break;
                 case "vup":
                     switch (w[1])
@@ -66,7 +56,7 @@ public class OBJLoader
         GameObject root = new GameObject(objname);
         GameObject child = new GameObject(objname + "_mesh");
         child.transform.SetParent(root.transform, false);
-        child.AddComponent<MeshFilter>().mesh = new Mesh { name = objname, vertices = verts.ToArray(), uv = uvs.ToArray(), triangles = tris.ToArray() };
+        child.AddComponent<MeshFilter>().mesh = new Mesh { name = objname, vertices = verts.ToArray() };
         Material m = new Material(Shader.Find("Standard")) { color = colour };
         if (texture != null)
             m.mainTexture = texture;
