@@ -178,14 +178,16 @@ public class Vup : MonoBehaviour
 		try
 		{
 			int nn = clientSocket.EndReceive(AR);
+			if (nn == 0) return; // the server closed the connection
 			if (nn > 0)
 			{
+				while (pleaseprocessread != 0) System.Threading.Thread.Sleep(1); // Update has not taken the last message yet
 				if (pleaseprocessread == 0)
 				{
 					uint ooo = 0;
 					Buffer.BlockCopy(_recieveBuffer, 0, RB, (int)LRB, nn);
 					LRB += (uint)nn;
-					if (phase == 4)
+					while (phase == 4)
 					{
 						if (_rtcpphase == 0 && LRB >= 12)
 						{
@@ -211,8 +213,8 @@ public class Vup : MonoBehaviour
 							}
 							if (LRB > 0)
 							{
-								uint avail = _rlen - rpos;
-								if (LRB > avail) LRB = avail;
+								uint avail = _rlen - rpos, rest = 0;
+								if (LRB > avail) { rest = LRB - avail; LRB = avail; }
 								try
 								{
 									Array.Copy(RB, ooo, R, rpos, LRB);
@@ -222,7 +224,8 @@ public class Vup : MonoBehaviour
 									string ss = ey.ToString();
 								}
 								rpos += LRB;
-								LRB = 0;
+								Buffer.BlockCopy(RB, (int)(ooo + LRB), RB, 0, (int)rest); // the start of the next message
+								LRB = rest;
 							}
 							if (rpos >= _rlen)
 							{
@@ -237,7 +240,7 @@ public class Vup : MonoBehaviour
 									pleaseprocessread = 1;
 								}
 
-								_rtcpphase = 0; LRB = 0;
+								_rtcpphase = 0;
 
 							}
 							else
@@ -248,6 +251,8 @@ public class Vup : MonoBehaviour
 								}
 							}
 						}
+						if (_rtcpphase == 1 || LRB < 12) break; // the rest is still to come
+						while (pleaseprocessread != 0) System.Threading.Thread.Sleep(1); // the next message is here: wait until Update has taken this one
 					}
 				}
 			}
@@ -277,6 +282,7 @@ public class Vup : MonoBehaviour
 		catch (SocketException e)
 		{
 			Debug.Log(e.Message);
+			clientSocket.Close();
 			return -1;
 		}
 		phase = 1;
@@ -516,7 +522,7 @@ public class Vup : MonoBehaviour
 
 		for (CO = 0; CO < NOBJ; CO++)
 		{
-			G[CO].SetActive(true);
+			if (G[CO]) G[CO].SetActive(true);
 		}
 		_nobjs = NOBJ;
 		LRB = 0; phase = 3;
@@ -797,7 +803,7 @@ public class Vup : MonoBehaviour
 					}   // end of texture
 				}
 			}
-			if (R[ind + 0] == 170)
+			if (ind < x && R[ind + 0] == 170)
 			{
 				if (R[ind + 1] == 85)
 				{
@@ -832,7 +838,7 @@ public class Vup : MonoBehaviour
 
 							MeshRenderer M = RG[objindex];
 							int vmm;
-							int vmmm = M.materials.Length;
+							int vmmm = M ? M.materials.Length : 0;
 							if (vmmm > 128) vmmm = 128;
 							for (vmm = 0; vmm < vmmm; vmm++)
 							{
@@ -1027,7 +1033,7 @@ public class Vup : MonoBehaviour
 								}
 								if (_childof[objindex] != iparentid)
 								{
-									if (iparentid == -1)
+									if (iparentid == -1 || G[iparentid] == null)
 									{
 										PG[objindex].transform.parent = master.transform;
 									}

@@ -1162,17 +1162,16 @@ public class main : MonoBehaviour
                         if ((Environment.TickCount - LASTT) > 500) {
                             LASTT = Environment.TickCount;
                             LASTSTATE = 1 - LASTSTATE;
-                            // Goes over all three tanks, but every pass acts only on
-                            // highlights[0]. Re-sending the trigger on each pass has no further
-                            // effect.
+                            // Goes over all three tanks. Re-sending the trigger on each pass has no
+                            // further effect.
                             for (int j = 0; j < highlights.Length; j++) {
                                 for (int i = 0, l = highlights[j].GetComponent<Renderer>().materials.Length; i < l; i++) {
                                     if (LASTSTATE == 1) {
                                         hand4.GetComponentInChildren<Animator>().SetTrigger(Animator.StringToHash("OK"));
-                                        highlights[0].GetComponent<Renderer>().enabled = false;
+                                        highlights[j].GetComponent<Renderer>().enabled = false;
                                     } else {
                                         hand4.GetComponentInChildren<Animator>().SetTrigger(Animator.StringToHash("Idle"));
-                                        highlights[0].GetComponent<Renderer>().enabled = true;
+                                        highlights[j].GetComponent<Renderer>().enabled = true;
                                     }
                                 }
                             }
@@ -1256,6 +1255,8 @@ public class main : MonoBehaviour
             int i = 0;
             // Restarting the blink timer makes each new step begin with a full 500 ms beat.
             LASTT = Environment.TickCount;
+            // The turning hands start again from no elapsed time.
+            RYtime = Environment.TickCount;
 
             arrow1.SetActive(false);
             hand1.SetActive(false);
@@ -1431,6 +1432,10 @@ public class main : MonoBehaviour
                                                 materialpos[1] = i;
                                             }
                                         }
+                                        // Shown again, as a blink or real mode in an earlier step
+                                        // may have hidden it. Real mode hides it again below
+                                        // unless it is highlighted.
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -1503,6 +1508,7 @@ public class main : MonoBehaviour
                                                 materialpos[0] = i;
                                             }
                                         }
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -1571,6 +1577,7 @@ public class main : MonoBehaviour
                                                 materialpos[0] = i;
                                             }
                                         }
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -1660,6 +1667,7 @@ public class main : MonoBehaviour
                                                 materialpos[1] = i;
                                             }
                                         }
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -1731,6 +1739,7 @@ public class main : MonoBehaviour
                                                 trs[j].gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
                                             }
                                         }
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -1834,6 +1843,7 @@ public class main : MonoBehaviour
                                                 materialpos[1] = i;
                                             }
                                         }
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -1917,6 +1927,7 @@ public class main : MonoBehaviour
                                         // renderer takes the non-highlight path. The pack parts
                                         // are blinked separately in AnimateSif.
                                         int h = 0;
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -2044,6 +2055,7 @@ public class main : MonoBehaviour
                                             materialpos = new int[1];
                                             materialpos[0] = i;
                                         }
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {
@@ -2229,6 +2241,7 @@ public class main : MonoBehaviour
                                             materialpos = new int[1];
                                             materialpos[0] = i;
                                         }
+                                        r.enabled = true;
                                         int cmats = r.materials.Length;
                                         for (int s = 0; s < cmats; s++)
                                         {

@@ -837,6 +837,8 @@ public class newmenu : MonoBehaviour {
         Debug.Log("stop recognize");
         bottombar.SetActive(false);
         hideforsteps();
+        // Update no longer turns or blinks the hidden step.
+        curmode = null;
         markdetected = 0;
         menulevel1.SetActive(false);
         menulevel0.SetActive(true);

@@ -84,6 +84,13 @@ public class MainTests
         m.OnClick2();
         Assert.True(R("sif413sub/emergency").enabled);
         Assert.All(Scenes.SifParts.Where(p => p != "emergency"), p => Assert.False(R("sif413sub/" + p).enabled));
+        // A part hidden in one step comes back when the next step highlights it.
+        m.OnClickClose2();
+        m.OnClickChangeCharger();
+        m.OnClickBluePalletCharger();
+        Assert.False(R("sif413sub/bluepalletrcharger").enabled);
+        m.OnClickBluepalletchargerForward();
+        Assert.True(R("sif413sub/bluepalletrcharger").enabled);
     }
 
     [Fact]

@@ -156,6 +156,10 @@ public class NewmenuTests
         n.stepforward();
         GameObject alarm = n.steps.First(s => s.hl == "alarm").onhl;
         Assert.Equal(new[] { "False", "True" }, Seen(1100, () => alarm.activeSelf.ToString()).OrderBy(s => s));
+        // Home ends the step: its hidden hand no longer turns or plays.
+        n.stepbackward();
+        n.homemenubutton();
+        Assert.Single(Seen(1100, () => Trigger(hand.name) + " " + hand.transform.eulerAngles.x));
     }
 
     [Fact]

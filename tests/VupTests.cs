@@ -169,6 +169,62 @@ public class VupTests : IDisposable
         Assert.True(seen >= 2);
     }
 
+    int Acks()
+    {
+        lock (server.Printed)
+            return server.Printed.Count(l => l.Contains("acknowledged") && !l.Contains("version 1000 "));
+    }
+
+    [Fact]
+    public void FramesThatArriveTogetherOrWhileOneIsWaitingAreAllRead()
+    {
+        Load();
+        // Two frames without a pause: two pointer packets are answered together.
+        for (int i = 0; i < 30; i++)
+        {
+            Host.Frame();
+            Host.Frame();
+            System.Threading.Thread.Sleep(5);
+        }
+        Assert.True(FramesUntil(() => Said("version 65 ")));
+        // Update is late with the last frame while the next twenty come in one by one.
+        typeof(Vup).GetField("pleaseprocessread", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vup, 1);
+        System.Threading.Thread.Sleep(100);
+        MethodInfo prepare = typeof(Vup).GetMethod("preparetosend", BindingFlags.Instance | BindingFlags.NonPublic);
+        MethodInfo send = typeof(Vup).GetMethod("tcpsend", BindingFlags.Instance | BindingFlags.NonPublic);
+        for (int i = 0; i < 20; i++)
+        {
+            send.Invoke(vup, new[] { prepare.Invoke(vup, null) });
+            System.Threading.Thread.Sleep(10);
+        }
+        Assert.True(FramesUntil(() => Said("version 145 ")));
+        Assert.All(Enumerable.Range(0, 14).Select(i => i * 10 + 5), v => Assert.True(Said($"version {v} "), v.ToString()));
+    }
+
+    [Fact]
+    public void AMessageThatEndsOnATextureIsReadAndSoAreTheNext()
+    {
+        Load();
+        typeof(Vup).GetField("pleaseprocessread", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vup, 1);
+        System.Threading.Thread.Sleep(100);
+        typeof(Vup).GetField("R", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vup, SceneServer.RawTexture(2, 1000, 8, 4));
+        Host.Frame();
+        Assert.True(FramesUntil(() => Said("version 1000 (raw)")));
+        int acks = Acks();
+        Assert.True(FramesUntil(() => Acks() > acks));
+    }
+
+    [Fact]
+    public void WhenTheServerClosesTheViewerStopsReading()
+    {
+        Load();
+        server.Stop();
+        System.Threading.Thread.Sleep(200);
+        TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+        System.Threading.Thread.Sleep(500);
+        Assert.True((Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalMilliseconds < 250);
+    }
+
     [Fact]
     public void PointerSendsTheObjectUnderTheCentreAndTheTappedOne()
     {
@@ -183,16 +239,19 @@ public class VupTests : IDisposable
     }
 
     [Fact]
-    public void AnObjectFileThatCantBeReadIsShownByOnGui()
+    public void AnObjectFileThatCantBeReadIsShownByOnGuiAndTheOthersRunOn()
     {
         DirectoryInfo broken = Directory.CreateTempSubdirectory();
-        File.Copy(Path.Combine(Sample, "0.obj"), Path.Combine(broken.FullName, "0.obj"));
-        File.Copy(Path.Combine(Sample, "scene.mtl"), Path.Combine(broken.FullName, "scene.mtl"));
+        foreach (string f in new[] { "0.obj", "2.obj", "scene.mtl" })
+            File.Copy(Path.Combine(Sample, f), Path.Combine(broken.FullName, f));
         File.Copy(Path.Combine(Sample, "0.obj"), Path.Combine(broken.FullName, "7.obj"));
         Serve(broken.FullName);
         Connect();
         Assert.True(FramesUntil(() => GUI.drawn.Any(s => s.Contains("1.obj")), 3000));
-        Assert.NotEqual(4, Phase);
+        Assert.True(FramesUntil(() => Phase == 4));
+        // From frame 60 the server hangs the screen under the missing object 1.
+        Assert.True(FramesUntil(() => Said("version 65 "), 8000));
+        Assert.Equal("vup/(vup#2)screen.a", PathOf(O("(vup#2)screen.a")));
     }
 
     [Fact]
@@ -217,9 +276,11 @@ public class VupTests : IDisposable
     [Fact]
     public void WithNoServerTheViewerTriesAgainEachFrame()
     {
+        int open = Directory.GetFileSystemEntries("/proc/self/fd").Length;
         Connect();
         Frames(700);
         Assert.Equal(0, Phase);
+        Assert.True(Directory.GetFileSystemEntries("/proc/self/fd").Length - open < 20);
         Serve(Sample);
         Assert.True(FramesUntil(() => Phase == 4));
     }

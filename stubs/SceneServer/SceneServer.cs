@@ -20,6 +20,7 @@ public class SceneServer
     readonly int[] parents;
     readonly int dyntex = -1, texWidth, texHeight;
     readonly TcpListener listener = new TcpListener(IPAddress.Loopback, Port);
+    readonly List<TcpClient> clients = new List<TcpClient>();
 
     /// <summary>What the server printed, for a caller that can't read its output.</summary>
     public readonly List<string> Printed = new List<string>();
@@ -67,6 +68,8 @@ public class SceneServer
                 while (true)
                 {
                     TcpClient c = listener.AcceptTcpClient();
+                    lock (clients)
+                        clients.Add(c);
                     new Thread(() => Serve(c)) { IsBackground = true }.Start();
                 }
             }
@@ -76,7 +79,13 @@ public class SceneServer
         }) { IsBackground = true }.Start();
     }
 
-    public void Stop() => listener.Stop();
+    /// <summary>Stops listening and ends each connection, as a server that shuts down.</summary>
+    public void Stop()
+    {
+        listener.Stop();
+        lock (clients)
+            clients.ForEach(c => c.Client.Shutdown(SocketShutdown.Both));
+    }
 
     void Print(string s)
     {
@@ -140,6 +149,8 @@ public class SceneServer
         {
         }
         Print("viewer gone");
+        lock (clients)
+            clients.Remove(client);
         client.Close();
     }
 
