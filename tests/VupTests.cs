@@ -169,12 +169,6 @@ public class VupTests : IDisposable
         Assert.True(seen >= 2);
     }
 
-    int Acks()
-    {
-        lock (server.Printed)
-            return server.Printed.Count(l => l.Contains("acknowledged") && !l.Contains("version 1000 "));
-    }
-
     [Fact]
     public void FramesThatArriveTogetherOrWhileOneIsWaitingAreAllRead()
     {
@@ -210,8 +204,7 @@ public class VupTests : IDisposable
         typeof(Vup).GetField("R", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(vup, SceneServer.RawTexture(2, 1000, 8, 4));
         Host.Frame();
         Assert.True(FramesUntil(() => Said("version 1000 (raw)")));
-        int acks = Acks();
-        Assert.True(FramesUntil(() => Acks() > acks));
+        Assert.True(FramesUntil(() => Said("version 5 ")));
     }
 
     [Fact]
