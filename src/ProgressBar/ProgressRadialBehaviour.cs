@@ -86,8 +86,7 @@ namespace ProgressBar
                     // Snapping to the target stops the fill from overshooting when a frame's step
                     // is larger than the gap.
                     TransitoryValue += ProgressSpeed * Time.deltaTime;
-                    Boolean b1 = TransitoryValue >= m_Value;
-                    if (b1)
+                    if (TransitoryValue >= m_Value)
                     {
                         TransitoryValue = m_Value;
                     }
@@ -96,8 +95,7 @@ namespace ProgressBar
                 {
                     TransitoryValue -= ProgressSpeed * Time.deltaTime;
 
-                    Boolean b1 = TransitoryValue <= m_Value;
-                    if (b1)
+                    if (TransitoryValue <= m_Value)
                     {
                         TransitoryValue = m_Value;
                     }
@@ -113,13 +111,9 @@ namespace ProgressBar
                 SetFillerSize(TransitoryValue);
 
                 // check for are we done or trigger OnComplete.
-                Boolean b0 = TriggerOnComplete;
-                Boolean b2 = isPaused;
-                Boolean b3 = isDone;
-
                 // Fires only in the frame the shown fill reaches a full target. On later frames
                 // the outer check skips, so listeners run once per arrival.
-                if (b0 && b2 && b3)
+                if (TriggerOnComplete && isPaused && isDone)
                     OnComplete(); // yay we are done.
             }
         }
@@ -129,7 +123,7 @@ namespace ProgressBar
             if(m_AttachedText)
             {
                 // Example: a fill of 0.456 shows "46 %".
-                m_AttachedText.text = Mathf.RoundToInt((fill * 100.0f)) + " %";
+                m_AttachedText.text = Mathf.RoundToInt(fill * 100.0f) + " %";
             }
             m_Fill.fillAmount = fill;
         }
