@@ -125,9 +125,9 @@ public class main : MonoBehaviour
     void Update() {
         // When several VuMarks are tracked, the last one listed wins. vumark keeps its value after
         // tracking is lost.
-        foreach (VuMarkBehaviour bahaviour in mVuMarkManager.GetActiveBehaviours())
+        foreach (VuMarkBehaviour behaviour in mVuMarkManager.GetActiveBehaviours())
         {
-            vumark = bahaviour.VuMarkTarget;
+            vumark = behaviour.VuMarkTarget;
         }
 
         if (vumark != null) {
@@ -537,8 +537,6 @@ public class main : MonoBehaviour
                 switch (squarechargerphase) {
                     case 1: // highlight springs
                         squarecharger.SetActive(true);
-                        // RYtime is updated here but its difference is not used in this step.
-                        int deltaRYt1 = Environment.TickCount - RYtime;
                         RYtime = Environment.TickCount;
                         if ((Environment.TickCount - LASTT) > 500) {
                             LASTT = Environment.TickCount;
@@ -568,14 +566,13 @@ public class main : MonoBehaviour
                             LASTSTATE = 1 - LASTSTATE;
                             // Steps 2 and 3 blink the whole square charger object instead of
                             // single parts.
-                            squarecharger.SetActive((LASTSTATE == 0) ? true : false);
+                            squarecharger.SetActive(LASTSTATE == 0);
                         }
                         break;
                     case 4: // highlight grip nut
                         // Re-enables the object, because steps 2 and 3 may have left it inactive
                         // on an off beat.
                         squarecharger.SetActive(true);
-                        int deltaRYt4 = Environment.TickCount - RYtime;
                         RYtime = Environment.TickCount;
                         if ((Environment.TickCount - LASTT) > 500)
                         {
@@ -608,7 +605,7 @@ public class main : MonoBehaviour
                             LASTT = Environment.TickCount;
                             LASTSTATE = 1 - LASTSTATE;
                             // Blinks the pack charger as a whole, as in both of its steps.
-                            packcharger.SetActive((LASTSTATE == 0) ? true : false);
+                            packcharger.SetActive(LASTSTATE == 0);
                         }
                         break;
                 }
@@ -622,7 +619,7 @@ public class main : MonoBehaviour
                         {
                             LASTT = Environment.TickCount;
                             LASTSTATE = 1 - LASTSTATE;
-                            whitecharger.SetActive((LASTSTATE == 0) ? true : false);
+                            whitecharger.SetActive(LASTSTATE == 0);
                         }
                         break;
                 }
@@ -633,7 +630,6 @@ public class main : MonoBehaviour
                     case 1: // highlight clamps
                         // Re-activates the object in case steps 2 or 3 left it inactive.
                         roundcharger.SetActive(true);
-                        int deltaRYt1 = Environment.TickCount - RYtime;
                         RYtime = Environment.TickCount;
                         if ((Environment.TickCount - LASTT) > 500) {
                             LASTT = Environment.TickCount;
@@ -655,12 +651,11 @@ public class main : MonoBehaviour
                         {
                             LASTT = Environment.TickCount;
                             LASTSTATE = 1 - LASTSTATE;
-                            roundcharger.SetActive((LASTSTATE == 0) ? true : false);
+                            roundcharger.SetActive(LASTSTATE == 0);
                         }
                         break;
                     case 4: // highlight grip nut
                         roundcharger.SetActive(true);
-                        int deltaRYt4 = Environment.TickCount - RYtime;
                         RYtime = Environment.TickCount;
                         if ((Environment.TickCount - LASTT) > 500)
                         {
@@ -705,7 +700,7 @@ public class main : MonoBehaviour
                             LASTSTATE = 1 - LASTSTATE;
                             // Blinks by activating and deactivating the highlighted object itself,
                             // not just its renderer.
-                            highlights[0].SetActive((LASTSTATE == 0) ? true : false);
+                            highlights[0].SetActive(LASTSTATE == 0);
                         }
                         break;
                     case 4: // arrow of desired mode
@@ -754,7 +749,7 @@ public class main : MonoBehaviour
                             LASTSTATE = 1 - LASTSTATE;
                             // In steps 2 and 3, highlights[0] is the canistercharger object set by
                             // UpdateSif.
-                            highlights[0].SetActive((LASTSTATE == 0) ? true : false);
+                            highlights[0].SetActive(LASTSTATE == 0);
                         }
                         break;
                     case 4: // arrow of desired mode
@@ -821,7 +816,7 @@ public class main : MonoBehaviour
                             LASTT = Environment.TickCount;
                             // sstat flips the part's visibility every 500 ms, which is the same
                             // beat as LASTSTATE elsewhere.
-                            sstat = (sstat) ? false : true;
+                            sstat = !sstat;
                             wp.GetComponent<Renderer>().enabled = sstat;
                         }
                         break;
@@ -852,7 +847,7 @@ public class main : MonoBehaviour
                         int yt4 = Environment.TickCount - LASTT;
                         if (yt4 > 500) {
                             LASTT = Environment.TickCount;
-                            sstat = (sstat) ? false : true;
+                            sstat = !sstat;
                             blister1.GetComponent<Renderer>().enabled = sstat;
                             blister2.GetComponent<Renderer>().enabled = sstat;
                         }
@@ -881,7 +876,7 @@ public class main : MonoBehaviour
                         int yt6 = Environment.TickCount - LASTT;
                         if (yt6 > 500) {
                             LASTT = Environment.TickCount;
-                            sstat = (sstat) ? false : true;
+                            sstat = !sstat;
                             sca1.GetComponent<Renderer>().enabled = sstat;
                             sca2.GetComponent<Renderer>().enabled = sstat;
                         }
@@ -910,7 +905,7 @@ public class main : MonoBehaviour
                         int yt8 = Environment.TickCount - LASTT;
                         if (yt8 > 500) {
                             LASTT = Environment.TickCount;
-                            sstat = (sstat) ? false : true;
+                            sstat = !sstat;
                             sl1.GetComponent<Renderer>().enabled = sstat;
                             sl2.GetComponent<Renderer>().enabled = sstat;
                         }
@@ -941,7 +936,7 @@ public class main : MonoBehaviour
                         int yt10 = Environment.TickCount - LASTT;
                         if (yt10 > 500) {
                             LASTT = Environment.TickCount;
-                            sstat = (sstat) ? false : true;
+                            sstat = !sstat;
                             sc1.GetComponent<Renderer>().enabled = sstat;
                             sc2.GetComponent<Renderer>().enabled = sstat;
                         }
@@ -970,7 +965,7 @@ public class main : MonoBehaviour
                         int yt12 = Environment.TickCount - LASTT;
                         if (yt12 > 500) {
                             LASTT = Environment.TickCount;
-                            sstat = (sstat) ? false : true;
+                            sstat = !sstat;
                             rl1.GetComponent<Renderer>().enabled = sstat;
                             rl2.GetComponent<Renderer>().enabled = sstat;
                         }
@@ -999,7 +994,7 @@ public class main : MonoBehaviour
                         int yt14 = Environment.TickCount - LASTT;
                         if (yt14 > 500) {
                             LASTT = Environment.TickCount;
-                            sstat = (sstat) ? false : true;
+                            sstat = !sstat;
                             rc1.GetComponent<Renderer>().enabled = sstat;
                             rc2.GetComponent<Renderer>().enabled = sstat;
                         }
@@ -1321,40 +1316,40 @@ public class main : MonoBehaviour
             // The forward arrow is hidden on the last step and the backward arrow on the first.
             // The totals used here match the labels above.
             if (nav == 12) { // whitecharger
-                forwardwhite.SetActive((whitechargerphase == 2) ? false : true);
-                backwardwhite.SetActive((whitechargerphase == 1) ? false : true);
+                forwardwhite.SetActive(whitechargerphase != 2);
+                backwardwhite.SetActive(whitechargerphase != 1);
             }
             if (nav == 11) { // packcharger
-                forwardpack.SetActive((packchargerphase == 2) ? false : true);
-                backwardpack.SetActive((packchargerphase == 1) ? false : true);
+                forwardpack.SetActive(packchargerphase != 2);
+                backwardpack.SetActive(packchargerphase != 1);
             }
             if (nav == 10) { // roundcharger
-                forwardround.SetActive((roundchargerphase == 4) ? false : true);
-                backwardround.SetActive((roundchargerphase == 1) ? false : true);
+                forwardround.SetActive(roundchargerphase != 4);
+                backwardround.SetActive(roundchargerphase != 1);
             }
             if (nav == 9) { // squarecharger
-                forwardsquare.SetActive((squarechargerphase == 4) ? false : true);
-                backwardsquare.SetActive((squarechargerphase == 1) ? false : true);
+                forwardsquare.SetActive(squarechargerphase != 4);
+                backwardsquare.SetActive(squarechargerphase != 1);
             }
             if (nav == 8) { // bluepalletcharger
-                forwardbluepallet.SetActive((bluepalletchargerphase == 4) ? false : true);
-                backwardbluepallet.SetActive((bluepalletchargerphase == 1) ? false : true);
+                forwardbluepallet.SetActive(bluepalletchargerphase != 4);
+                backwardbluepallet.SetActive(bluepalletchargerphase != 1);
             }
             if (nav == 7) { // canistercharger
-                forwardcanister.SetActive((canisterchargerphase == 4) ? false : true);
-                backwardcanister.SetActive((canisterchargerphase == 1) ? false : true);
+                forwardcanister.SetActive(canisterchargerphase != 4);
+                backwardcanister.SetActive(canisterchargerphase != 1);
             }
             if (nav == 2) { // quick start
-                forward.SetActive((quickstartphase == 8) ? false : true);
-                backward.SetActive((quickstartphase == 1) ? false : true);
+                forward.SetActive(quickstartphase != 8);
+                backward.SetActive(quickstartphase != 1);
             }
             if (nav == 3) { // ecycle
-                forward2.SetActive((ecyclephase == 6) ? false : true);
-                backward2.SetActive((ecyclephase == 1) ? false : true);
+                forward2.SetActive(ecyclephase != 6);
+                backward2.SetActive(ecyclephase != 1);
             }
             if (nav == 13) { // recycle
-                forward3.SetActive((recyphase == 15) ? false : true);
-                backward3.SetActive((recyphase == 1) ? false : true);
+                forward3.SetActive(recyphase != 15);
+                backward3.SetActive(recyphase != 1);
                 // The pack model is only active inside the recycle guide.
                 pack.SetActive(true);
             } else {

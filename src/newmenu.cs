@@ -358,13 +358,13 @@ public class newmenu : MonoBehaviour {
                         // set them.
                         if (steps[k].blk) {
                             if (steps[k].onhl)
-                                steps[k].onhl.SetActive(blink==0 ? false : true);
+                                steps[k].onhl.SetActive(blink != 0);
                             if (steps[k].onhl2)
-                                steps[k].onhl2.SetActive(blink == 0 ? false : true);
+                                steps[k].onhl2.SetActive(blink != 0);
                             if (steps[k].onhl3)
-                                steps[k].onhl3.SetActive(blink == 0 ? false : true);
+                                steps[k].onhl3.SetActive(blink != 0);
                             if (steps[k].onhl4)
-                                steps[k].onhl4.SetActive(blink == 0 ? false : true);
+                                steps[k].onhl4.SetActive(blink != 0);
                             // The current step has been handled, so there is no need to keep
                             // counting.
                             break;
@@ -459,8 +459,8 @@ public class newmenu : MonoBehaviour {
 
         // The back button is hidden on step 1 and the forward button on the last step. The counter
         // reads like "Step 2/6".
-        stepbackwardbutton.SetActive(curstep == 1 ? false : true);
-        stepforwardbutton.SetActive(curstep == maxstep ? false : true);
+        stepbackwardbutton.SetActive(curstep != 1);
+        stepforwardbutton.SetActive(curstep != maxstep);
         stepinfos.text = "Step " + curstep.ToString() + "/" + maxstep.ToString();
 
         int k, count = steps.Length, onlythiscount=1;
