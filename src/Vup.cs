@@ -115,13 +115,13 @@ public class Vup : MonoBehaviour
 		{
 			switch ((int)arscaleslider.value)
 			{
-				case 0: arscale = 0.1f; ; break;
-				case 1: arscale = 0.2f; ; break;
-				case 2: arscale = 0.5f; ; break;
-				case 3: arscale = 1.0f; ; break;
-				case 4: arscale = 2.0f; ; break;
-				case 5: arscale = 5.0f; ; break;
-				case 6: arscale = 10.0f; ; break;
+				case 0: arscale = 0.1f; break;
+				case 1: arscale = 0.2f; break;
+				case 2: arscale = 0.5f; break;
+				case 3: arscale = 1.0f; break;
+				case 4: arscale = 2.0f; break;
+				case 5: arscale = 5.0f; break;
+				case 6: arscale = 10.0f; break;
 			}
 
 		}
@@ -141,17 +141,14 @@ public class Vup : MonoBehaviour
 		try
 		{
 			FileStream writeStream = File.Create(Application.persistentDataPath + "/vup2.cnf");
-			byte[] writeBuffer = new byte[4];
-			writeBuffer = BitConverter.GetBytes(arscale);
+			byte[] writeBuffer = BitConverter.GetBytes(arscale);
 			writeStream.Write(writeBuffer, 0, 4);
-			byte[] writeBuffer2 = new byte[4];
-			writeBuffer2 = BitConverter.GetBytes((int)ipaddress.Length);
+			byte[] writeBuffer2 = BitConverter.GetBytes(ipaddress.Length);
 			writeStream.Write(writeBuffer2, 0, 4);
 			if (ipaddress.Length > 0)
 			{
-				byte[] writeBuffer3 = new byte[ipaddress.Length];
-				writeBuffer3 = System.Text.Encoding.ASCII.GetBytes(ipaddress);
-				writeStream.Write(writeBuffer3, 0, (int)ipaddress.Length);
+				byte[] writeBuffer3 = System.Text.Encoding.ASCII.GetBytes(ipaddress);
+				writeStream.Write(writeBuffer3, 0, ipaddress.Length);
 			}
 			writeStream.Flush();
 			writeStream.Close();
@@ -165,7 +162,7 @@ public class Vup : MonoBehaviour
 		{
 			dlg.SetActive(false);
 		}
-		phase2to1 = (int)System.Environment.TickCount;
+		phase2to1 = System.Environment.TickCount;
 		phase = -2; // delay
 	}
 
@@ -207,7 +204,7 @@ public class Vup : MonoBehaviour
 						}
 						if (_rtcpphase == 1)
 						{
-							if (LRB + ooo >= (1024 * 1024 * 16))
+							if (LRB + ooo >= RB.Length)
 							{
 								_rtcpphase = 0; LRB = 0;
 							}
@@ -219,9 +216,8 @@ public class Vup : MonoBehaviour
 								{
 									Array.Copy(RB, ooo, R, rpos, LRB);
 								}
-								catch (Exception ey)
+								catch (Exception)
 								{
-									string ss = ey.ToString();
 								}
 								rpos += LRB;
 								Buffer.BlockCopy(RB, (int)(ooo + LRB), RB, 0, (int)rest); // the start of the next message
@@ -287,7 +283,7 @@ public class Vup : MonoBehaviour
 		}
 		phase = 1;
 		clientSocket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
-		int zt = (int)System.Environment.TickCount;
+		int zt = System.Environment.TickCount;
 		while (LRB == 0)
 		{
 			if (System.Environment.TickCount - zt > 1000)
@@ -300,7 +296,7 @@ public class Vup : MonoBehaviour
 		LRB = 0;
 		byte[] sb = { 170, 120 };
 		clientSocket.Send(sb);
-		zt = (int)System.Environment.TickCount;
+		zt = System.Environment.TickCount;
 		while (LRB < 4)
 		{
 			if (System.Environment.TickCount - zt > 1000)
@@ -315,7 +311,7 @@ public class Vup : MonoBehaviour
 
 		byte[] b = { 0x56, 0xAA, 3 };
 		clientSocket.Send(b);
-		zt = (int)System.Environment.TickCount;
+		zt = System.Environment.TickCount;
 		while (LRB < 4)
 		{
 			if (System.Environment.TickCount - zt > 1000)
@@ -352,7 +348,7 @@ public class Vup : MonoBehaviour
 					ifx.CopyTo(sbb, 7);
 					LRB = 0;
 					clientSocket.Send(sbb);
-					zt = (int)System.Environment.TickCount;
+					zt = System.Environment.TickCount;
 					while (LRB < 1)
 					{
 						if (System.Environment.TickCount - zt > 1000)
@@ -364,7 +360,7 @@ public class Vup : MonoBehaviour
 					}
 					if (RB[0] == 0)
 					{
-						zt = (int)System.Environment.TickCount;
+						zt = System.Environment.TickCount;
 						while (LRB < aa + 1)
 						{
 							int zzt = System.Environment.TickCount - zt;
@@ -436,7 +432,7 @@ public class Vup : MonoBehaviour
 				int i;
 				for (i = 0; i < allObjects.Length; i++)
 				{
-					GameObject gaa = (GameObject)allObjects.GetValue(i);
+					GameObject gaa = allObjects[i];
 					vo = gaa.GetComponent<vupobj>();
 					if (vo != null && vo.num == CO && vo.aorb == 1)
 					{
@@ -446,7 +442,7 @@ public class Vup : MonoBehaviour
 				if (i < allObjects.Length)
 				{
 					_dyntex[CO] = vo.dyntex;
-					G[CO] = (GameObject)allObjects.GetValue(i);
+					G[CO] = allObjects[i];
 					if (G[CO] != null)
 					{
 						RG[CO] = G[CO].GetComponentInChildren<MeshRenderer>();
@@ -491,9 +487,7 @@ public class Vup : MonoBehaviour
 						G[CO].name = str15 + ".b";
 						G[CO].SetActive(false);
 
-						string gstr = "p";
-						gstr = str15 + ".a";
-						PG[CO] = new GameObject(gstr);
+						PG[CO] = new GameObject(str15 + ".a");
 						G[CO].transform.SetParent(PG[CO].transform);
 						if (id9 >= 0)
 						{
@@ -510,7 +504,7 @@ public class Vup : MonoBehaviour
 					}
 					catch (Exception ex)
 					{
-						txt = ex.Message.ToString() + txt + texp;
+						txt = ex.Message + txt + texp;
 						Debug.LogException(ex, this);
 						txt = txt + ex.ToString();
 					}
@@ -558,13 +552,13 @@ public class Vup : MonoBehaviour
 
 		for (int xx = 0; xx < 10; xx++)
 		{
-			bs = BitConverter.GetBytes((float)htcpos1[xx]);
+			bs = BitConverter.GetBytes(htcpos1[xx]);
 			bs.CopyTo(sbuffer, sind); sind += bs.Length;
 		}
 
 		for (int xx = 0; xx < 6; xx++)
 		{
-			bs = BitConverter.GetBytes((float)htcvel1[xx]);
+			bs = BitConverter.GetBytes(htcvel1[xx]);
 			bs.CopyTo(sbuffer, sind); sind += bs.Length;
 		}
 
@@ -578,13 +572,13 @@ public class Vup : MonoBehaviour
 
 		for (int xx = 0; xx < 16; xx++)
 		{
-			bs = BitConverter.GetBytes((float)htcpos2[xx]);
+			bs = BitConverter.GetBytes(htcpos2[xx]);
 			bs.CopyTo(sbuffer, sind); sind += bs.Length;
 		}
 
 		for (int xx = 0; xx < 6; xx++)
 		{
-			bs = BitConverter.GetBytes((float)htcvel2[xx]);
+			bs = BitConverter.GetBytes(htcvel2[xx]);
 			bs.CopyTo(sbuffer, sind); sind += bs.Length;
 		}
 
@@ -598,13 +592,13 @@ public class Vup : MonoBehaviour
 
 		for (int xx = 0; xx < 16; xx++)
 		{
-			bs = BitConverter.GetBytes((float)htcposh[xx]);
+			bs = BitConverter.GetBytes(htcposh[xx]);
 			bs.CopyTo(sbuffer, sind); sind += bs.Length;
 		}
 
 		for (int xx = 0; xx < 6; xx++)
 		{
-			bs = BitConverter.GetBytes((float)htcvelh[xx]);
+			bs = BitConverter.GetBytes(htcvelh[xx]);
 			bs.CopyTo(sbuffer, sind); sind += bs.Length;
 		}
 
@@ -614,7 +608,7 @@ public class Vup : MonoBehaviour
 
 		for (int xx = 0; xx < 3; xx++)
 		{
-			bs = BitConverter.GetBytes((float)pickedpos[xx]);
+			bs = BitConverter.GetBytes(pickedpos[xx]);
 			bs.CopyTo(sbuffer, sind); sind += bs.Length;
 		}
 
@@ -665,14 +659,12 @@ public class Vup : MonoBehaviour
 						{
 							int w = t.width;
 							int h = t.height;
-							int ii = 0;
-							ii = ippp;
-							if (_t2ds[ii] == null)
+							if (_t2ds[ippp] == null)
 							{
-								_t2ds[ii] = new Texture2D(w, h);
-								if (_t2ds[ii]) M.material.mainTexture = _t2ds[ii];
+								_t2ds[ippp] = new Texture2D(w, h);
+								if (_t2ds[ippp]) M.material.mainTexture = _t2ds[ippp];
 							}
-							if (_t2ds[ii])
+							if (_t2ds[ippp])
 							{
 								if (surfacebytes == null || lsurfacebytes != (w * h))
 								{
@@ -732,19 +724,18 @@ public class Vup : MonoBehaviour
 														}
 													}
 												}
-												catch (Exception rrrr)
+												catch (Exception)
 												{
-													int rety = 1;
 												}
 											}
-											_t2ds[ii].SetPixels32(surfacebytes);
-											_t2ds[ii].Apply();
+											_t2ds[ippp].SetPixels32(surfacebytes);
+											_t2ds[ippp].Apply();
 											try
 											{
 												byte[] bs = { 121, 187, 255, 255, 255, 255, 255, 255, 255, 255 };
-												byte[] ip = BitConverter.GetBytes((int)ippp);
+												byte[] ip = BitConverter.GetBytes(ippp);
 												ip.CopyTo(bs, 2);
-												byte[] gp = BitConverter.GetBytes((uint)hhh);
+												byte[] gp = BitConverter.GetBytes(hhh);
 												gp.CopyTo(bs, 6);
 												clientSocket.Send(bs);
 											}
@@ -772,20 +763,18 @@ public class Vup : MonoBehaviour
 														j++;
 													}
 												}
-												catch (Exception e1)
+												catch (Exception)
 												{
-													string et = e1.ToString();
-													et += et;
 												}
 											}
-											_t2ds[ii].SetPixels32(surfacebytes);
-											_t2ds[ii].Apply();
+											_t2ds[ippp].SetPixels32(surfacebytes);
+											_t2ds[ippp].Apply();
 											try
 											{
 												byte[] bs = { 121, 186, 255, 255, 255, 255, 255, 255, 255, 255 };
-												byte[] ip = BitConverter.GetBytes((int)ippp);
+												byte[] ip = BitConverter.GetBytes(ippp);
 												ip.CopyTo(bs, 2);
-												byte[] gp = BitConverter.GetBytes((uint)hhh);
+												byte[] gp = BitConverter.GetBytes(hhh);
 												gp.CopyTo(bs, 6);
 												clientSocket.Send(bs);
 											}
@@ -1025,7 +1014,7 @@ public class Vup : MonoBehaviour
 										fy /= 255;
 										float fz = iz;
 										fz /= 255;
-										float fa = (float)1.0f - alphas[j];
+										float fa = 1.0f - alphas[j];
 										Color cc = new Color(fx, fy, fz, fa);
 										M.materials[j].SetColor(colorid, cc);
 										lastcols[objindex * 128 + j] = cols[j];
@@ -1201,7 +1190,7 @@ public class Vup : MonoBehaviour
 			if (tt.phase == TouchPhase.Began)
 			{
 				RaycastHit hit;
-				Ray ray = Camera.main.ScreenPointToRay((Vector3)tt.position);
+				Ray ray = Camera.main.ScreenPointToRay(tt.position);
 				if (Physics.Raycast(ray, out hit))
 				{
 					clicked = hit.transform.parent.GetComponent<vupobj>().num;
@@ -1325,10 +1314,8 @@ public class Vup : MonoBehaviour
 		if ((phase == 0) && (vup_nconnect(ref NOBJ, ref prpdir)) == 0)
 		{
 			phase = 2; prc = 0; txt = string.Empty;
-			int zzx = NOBJ;
-			string zzy = prpdir;
-			object[] zzz = { zzx, zzy };
-			StartCoroutine("loadsprites3d", zzz);
+			object[] parms = { NOBJ, prpdir };
+			StartCoroutine("loadsprites3d", parms);
 			lastcols = new uint[NOBJ * 128];
 		}
 		if (pleaseprocessread == 1)
