@@ -181,21 +181,21 @@ public class Vup : MonoBehaviour
 				while (pleaseprocessread != 0) System.Threading.Thread.Sleep(1); // Update has not taken the last message yet
 				if (pleaseprocessread == 0)
 				{
-					uint ooo = 0;
+					uint offset = 0;
 					Buffer.BlockCopy(_recieveBuffer, 0, RB, (int)LRB, nn);
 					LRB += (uint)nn;
 					while (phase == 4)
 					{
 						if (_rtcpphase == 0 && LRB >= 12)
 						{
-							uint wrd1 = BitConverter.ToUInt32(RB, 0);
-							uint wrd2 = BitConverter.ToUInt32(RB, 4);
-							lastenum = wrd2 - lastfnum; lastfnum = wrd2;
-							if (wrd1 == 0xAF125541)
+							uint magic = BitConverter.ToUInt32(RB, 0);
+							uint fnum = BitConverter.ToUInt32(RB, 4);
+							lastenum = fnum - lastfnum; lastfnum = fnum;
+							if (magic == 0xAF125541)
 							{
 								_rlen = BitConverter.ToUInt32(RB, 8);
 								R = new byte[_rlen];
-								_rtcpphase = 1; ooo = 12; LRB -= 12; rpos = 0; TT = System.Environment.TickCount;
+								_rtcpphase = 1; offset = 12; LRB -= 12; rpos = 0; TT = System.Environment.TickCount;
 							}
 							else
 							{
@@ -204,7 +204,7 @@ public class Vup : MonoBehaviour
 						}
 						if (_rtcpphase == 1)
 						{
-							if (LRB + ooo >= RB.Length)
+							if (LRB + offset >= RB.Length)
 							{
 								_rtcpphase = 0; LRB = 0;
 							}
@@ -214,13 +214,13 @@ public class Vup : MonoBehaviour
 								if (LRB > avail) { rest = LRB - avail; LRB = avail; }
 								try
 								{
-									Array.Copy(RB, ooo, R, rpos, LRB);
+									Array.Copy(RB, offset, R, rpos, LRB);
 								}
 								catch (Exception)
 								{
 								}
 								rpos += LRB;
-								Buffer.BlockCopy(RB, (int)(ooo + LRB), RB, 0, (int)rest); // the start of the next message
+								Buffer.BlockCopy(RB, (int)(offset + LRB), RB, 0, (int)rest); // the start of the next message
 								LRB = rest;
 							}
 							if (rpos >= _rlen)
@@ -334,17 +334,17 @@ public class Vup : MonoBehaviour
 			File.Delete(dpath);
 			using (FileStream writeStream = File.Create(dpath))
 			{
-				uint ll = 0;
-				while (ll < len)
+				uint done = 0;
+				while (done < len)
 				{
 					byte[] sbb;
-					uint aa = Math.Min(MAXBLOCKLEN, len - ll);
+					uint blocklen = Math.Min(MAXBLOCKLEN, len - done);
 					sbb = new byte[11];
 					sbb[0] = 0x56; sbb[1] = 0xAA; // header
 					sbb[2] = 4; // tag	
-					byte[] ifx = BitConverter.GetBytes(ll);
+					byte[] ifx = BitConverter.GetBytes(done);
 					ifx.CopyTo(sbb, 3);
-					ifx = BitConverter.GetBytes(aa);
+					ifx = BitConverter.GetBytes(blocklen);
 					ifx.CopyTo(sbb, 7);
 					LRB = 0;
 					clientSocket.Send(sbb);
@@ -361,10 +361,10 @@ public class Vup : MonoBehaviour
 					if (RB[0] == 0)
 					{
 						zt = System.Environment.TickCount;
-						while (LRB < aa + 1)
+						while (LRB < blocklen + 1)
 						{
-							int zzt = System.Environment.TickCount - zt;
-							if (zzt > 1000)
+							int elapsed = System.Environment.TickCount - zt;
+							if (elapsed > 1000)
 							{
 								Debug.Log("timeout 8");
 								return (-18);
@@ -375,18 +375,18 @@ public class Vup : MonoBehaviour
 								return (-8);
 							}
 						}
-						writeStream.Write(RB, 1, (int)aa);
+						writeStream.Write(RB, 1, (int)blocklen);
 					}
 					else
 					{Debug.Log("error returned from vup while getting zip file"); return (-9); }
-					ll += aa;
-					prc = (int)(ll * 100) / (int)len;
+					done += blocklen;
+					prc = (int)(done * 100) / (int)len;
 				}
 
 				writeStream.Close();
 			}
-			int okk = lzip.decompress_File(dpath, Application.temporaryCachePath, null, null, null, null);
-			if (okk != 1)
+			int ok = lzip.decompress_File(dpath, Application.temporaryCachePath, null, null, null, null);
+			if (ok != 1)
 			{
 				Debug.Log("error returned from vup while unziping file"); return (-10);
 			}
@@ -432,8 +432,8 @@ public class Vup : MonoBehaviour
 				int i;
 				for (i = 0; i < allObjects.Length; i++)
 				{
-					GameObject gaa = allObjects[i];
-					vo = gaa.GetComponent<vupobj>();
+					GameObject obj = allObjects[i];
+					vo = obj.GetComponent<vupobj>();
 					if (vo != null && vo.num == CO && vo.aorb == 1)
 					{
 						break;
@@ -457,50 +457,50 @@ public class Vup : MonoBehaviour
 					string fname = String.Format("{0}/{1}.obj", prpdir, CO);
 					try
 					{
-						int switj = 0;
-						int id12 = -1;
-						int id9 = -1;
+						int switchcollider = 0;
+						int dyntex = -1;
+						int parentid = -1;
 						int visi = 0;
 						int xparent = 0;
 						_dyntex[CO] = -1;
-						string str15 = string.Empty;
-						G[CO] = OBJLoader.LoadOBJFile(fname, ref id9, ref str15, ref id12, ref xparent, ref visi, ref switj);
+						string objname = string.Empty;
+						G[CO] = OBJLoader.LoadOBJFile(fname, ref parentid, ref objname, ref dyntex, ref xparent, ref visi, ref switchcollider);
 						G[CO].AddComponent<vupobj>();
 						G[CO].GetComponent<vupobj>().num = CO;
 						RG[CO] = G[CO].GetComponentInChildren<MeshRenderer>();
 
-						GameObject gg = G[CO].transform.GetChild(0).gameObject;
-						if (gg)
+						GameObject child = G[CO].transform.GetChild(0).gameObject;
+						if (child)
 						{
-							MeshFilter mm = gg.GetComponent<MeshFilter>();
+							MeshFilter mm = child.GetComponent<MeshFilter>();
 							if (mm)
 							{
 								Mesh m = mm.mesh;
-								if (m && switj == 0)
+								if (m && switchcollider == 0)
 								{
-									BC[CO] = gg.AddComponent<MeshCollider>();
+									BC[CO] = child.AddComponent<MeshCollider>();
 									BC[CO].sharedMesh = m;
 								}
 							}
 						}
-						str15 = id + str15;
-						G[CO].name = str15 + ".b";
+						objname = id + objname;
+						G[CO].name = objname + ".b";
 						G[CO].SetActive(false);
 
-						PG[CO] = new GameObject(str15 + ".a");
+						PG[CO] = new GameObject(objname + ".a");
 						G[CO].transform.SetParent(PG[CO].transform);
-						if (id9 >= 0)
+						if (parentid >= 0)
 						{
-							PG[CO].transform.SetParent(G[id9].transform);
+							PG[CO].transform.SetParent(G[parentid].transform);
 						}
 						else
 						{
 							PG[CO].transform.SetParent(master.transform);
 							PG[CO].transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 						}
-						_dyntex[CO] = id12;
-						_childof[CO] = id9;
-						_orichildof[CO] = id9;
+						_dyntex[CO] = dyntex;
+						_childof[CO] = parentid;
+						_orichildof[CO] = parentid;
 					}
 					catch (Exception ex)
 					{
@@ -643,15 +643,15 @@ public class Vup : MonoBehaviour
 			{
 				if (R[ind + 1] == 85 || R[ind + 1] == 86)
 				{
-					int nn = R[ind + 1] == 86 ? 1 : 0;
+					int packed = R[ind + 1] == 86 ? 1 : 0;
 					ind += 2;
-					int ippp = BitConverter.ToInt32(R, ind); ind += 4;
-					uint hhh = BitConverter.ToUInt32(R, ind); ind += 4;
-					if (ippp < 0 || ippp >= RG.Length || ippp >= _t2ds.Length)
+					int objindex = BitConverter.ToInt32(R, ind); ind += 4;
+					uint version = BitConverter.ToUInt32(R, ind); ind += 4;
+					if (objindex < 0 || objindex >= RG.Length || objindex >= _t2ds.Length)
 					{
 						return;
 					}
-					MeshRenderer M = RG[ippp];
+					MeshRenderer M = RG[objindex];
 					if (M)
 					{
 						Texture2D t = (Texture2D)M.material.mainTexture;
@@ -659,12 +659,12 @@ public class Vup : MonoBehaviour
 						{
 							int w = t.width;
 							int h = t.height;
-							if (_t2ds[ippp] == null)
+							if (_t2ds[objindex] == null)
 							{
-								_t2ds[ippp] = new Texture2D(w, h);
-								if (_t2ds[ippp]) M.material.mainTexture = _t2ds[ippp];
+								_t2ds[objindex] = new Texture2D(w, h);
+								if (_t2ds[objindex]) M.material.mainTexture = _t2ds[objindex];
 							}
-							if (_t2ds[ippp])
+							if (_t2ds[objindex])
 							{
 								if (surfacebytes == null || lsurfacebytes != (w * h))
 								{
@@ -674,53 +674,53 @@ public class Vup : MonoBehaviour
 
 								if (surfacebytes != null)
 								{
-									int il = BitConverter.ToInt32(R, ind); ind += 4; // in a script expects at tcp #index in dword
-									if (il >= 0)
+									int datalen = BitConverter.ToInt32(R, ind); ind += 4; // in a script expects at tcp #index in dword
+									if (datalen >= 0)
 									{
-										if (nn == 1)
+										if (packed == 1)
 										{
-											uint sp = BitConverter.ToUInt32(R, ind); ind += 4;
-											int sppp = ind + (int)sp;
-											ushort oppp = BitConverter.ToUInt16(R, sppp); sppp += (oppp) * 2;
-											ushort rrr;
-											uint pppp = 0;
-											int ks = ind;
-											for (rrr = 0; rrr < oppp; rrr++)
+											uint tableoffset = BitConverter.ToUInt32(R, ind); ind += 4;
+											int runpos = ind + (int)tableoffset;
+											ushort nruns = BitConverter.ToUInt16(R, runpos); runpos += (nruns) * 2;
+											ushort run;
+											uint pixel = 0;
+											int src = ind;
+											for (run = 0; run < nruns; run++)
 											{
 												try
 												{
-													ushort lk = BitConverter.ToUInt16(R, sppp); sppp -= 2;
-													if ((lk & 32768) == 0)
+													ushort runlen = BitConverter.ToUInt16(R, runpos); runpos -= 2;
+													if ((runlen & 32768) == 0)
 													{
 														int opl;
-														byte at = R[ks++];
-														byte bt = R[ks++];
-														byte ct = R[ks++];
-														byte dt = R[ks++];
-														for (opl = 0; opl < lk; opl++)
+														byte at = R[src++];
+														byte bt = R[src++];
+														byte ct = R[src++];
+														byte dt = R[src++];
+														for (opl = 0; opl < runlen; opl++)
 														{
-															surfacebytes[pppp].r = ct;
-															surfacebytes[pppp].g = bt;
-															surfacebytes[pppp].b = at;
-															surfacebytes[pppp].a = dt;
-															pppp++;
+															surfacebytes[pixel].r = ct;
+															surfacebytes[pixel].g = bt;
+															surfacebytes[pixel].b = at;
+															surfacebytes[pixel].a = dt;
+															pixel++;
 														}
 													}
 													else
 													{
-														lk = (ushort)(32767 & lk);
+														runlen = (ushort)(32767 & runlen);
 														int popl;
-														for (popl = 0; popl < lk; popl++)
+														for (popl = 0; popl < runlen; popl++)
 														{
-															byte eta = R[ks++];
-															byte bt = R[ks++];
-															byte ct = R[ks++];
-															byte dt = R[ks++];
-															surfacebytes[pppp].r = ct;
-															surfacebytes[pppp].g = bt;
-															surfacebytes[pppp].b = eta;
-															surfacebytes[pppp].a = dt;
-															pppp++;
+															byte at = R[src++];
+															byte bt = R[src++];
+															byte ct = R[src++];
+															byte dt = R[src++];
+															surfacebytes[pixel].r = ct;
+															surfacebytes[pixel].g = bt;
+															surfacebytes[pixel].b = at;
+															surfacebytes[pixel].a = dt;
+															pixel++;
 														}
 													}
 												}
@@ -728,14 +728,14 @@ public class Vup : MonoBehaviour
 												{
 												}
 											}
-											_t2ds[ippp].SetPixels32(surfacebytes);
-											_t2ds[ippp].Apply();
+											_t2ds[objindex].SetPixels32(surfacebytes);
+											_t2ds[objindex].Apply();
 											try
 											{
 												byte[] bs = { 121, 187, 255, 255, 255, 255, 255, 255, 255, 255 };
-												byte[] ip = BitConverter.GetBytes(ippp);
+												byte[] ip = BitConverter.GetBytes(objindex);
 												ip.CopyTo(bs, 2);
-												byte[] gp = BitConverter.GetBytes(hhh);
+												byte[] gp = BitConverter.GetBytes(version);
 												gp.CopyTo(bs, 6);
 												clientSocket.Send(bs);
 											}
@@ -746,7 +746,7 @@ public class Vup : MonoBehaviour
 										}
 										else
 										{
-											if (il == w * h * 4)
+											if (datalen == w * h * 4)
 											{
 												uint i;
 												uint j = 0;
@@ -754,7 +754,7 @@ public class Vup : MonoBehaviour
 
 												try
 												{
-													for (i = 0; i < il; i += 4)
+													for (i = 0; i < datalen; i += 4)
 													{
 														surfacebytes[j].b = R[k++];
 														surfacebytes[j].g = R[k++];
@@ -767,14 +767,14 @@ public class Vup : MonoBehaviour
 												{
 												}
 											}
-											_t2ds[ippp].SetPixels32(surfacebytes);
-											_t2ds[ippp].Apply();
+											_t2ds[objindex].SetPixels32(surfacebytes);
+											_t2ds[objindex].Apply();
 											try
 											{
 												byte[] bs = { 121, 186, 255, 255, 255, 255, 255, 255, 255, 255 };
-												byte[] ip = BitConverter.GetBytes(ippp);
+												byte[] ip = BitConverter.GetBytes(objindex);
 												ip.CopyTo(bs, 2);
-												byte[] gp = BitConverter.GetBytes(hhh);
+												byte[] gp = BitConverter.GetBytes(version);
 												gp.CopyTo(bs, 6);
 												clientSocket.Send(bs);
 											}
@@ -784,7 +784,7 @@ public class Vup : MonoBehaviour
 											}
 										}
 
-										ind += il;
+										ind += datalen;
 									}
 								}
 							}
@@ -805,12 +805,12 @@ public class Vup : MonoBehaviour
 					ind += SIZE - 4;
 					for (uint CO = 0; CO < NUMOBJECTS; CO++)
 					{
-						int TT = BitConverter.ToInt32(R, ind);
+						int reclen = BitConverter.ToInt32(R, ind);
 						int sind = ind + 4;
 
-						uint oobbjj = BitConverter.ToUInt32(R, sind);
+						uint objword = BitConverter.ToUInt32(R, sind);
 						sind += 4;
-						uint objindex = oobbjj & 0x7FFFFFFF;
+						uint objindex = objword & 0x7FFFFFFF;
 						if (objindex >= (uint)_childof.Length)
 						{
 							return;
@@ -821,7 +821,7 @@ public class Vup : MonoBehaviour
 						short vvisble = 0, vvsel = 0, vvpic = 0, ostyl = 0;
 						float ustle = 0, vstle = 0;
 						int iparentid = -1;
-						if (((oobbjj & 0x80000000)) != 0)
+						if (((objword & 0x80000000)) != 0)
 						{
 							iparentid = _childof[objindex];
 
@@ -875,11 +875,11 @@ public class Vup : MonoBehaviour
 							}
 							if (((mask & (1 << 6))) != 0)
 							{
-								int affl = sind;
+								int flags = sind;
 								sind += 32;
 								for (int vvm = 0; vvm < 128; vvm++)
 								{
-									if ((R[affl + (vvm / 8)] & (1 << (vvm & 7))) != 0)
+									if ((R[flags + (vvm / 8)] & (1 << (vvm & 7))) != 0)
 									{
 										sind += 4;
 									}
@@ -887,11 +887,11 @@ public class Vup : MonoBehaviour
 							}
 							if (((mask & (1 << 7))) != 0)
 							{
-								int afl = sind;
+								int flags = sind;
 								sind += 32;
 								for (int vvm = 0; vvm < 128; vvm++)
 								{
-									if ((R[afl + vvm / 8] & (1 << (vvm & 7))) != 0)
+									if ((R[flags + vvm / 8] & (1 << (vvm & 7))) != 0)
 									{
 										sind += 4;
 									}
@@ -899,11 +899,11 @@ public class Vup : MonoBehaviour
 							}
 							if (((mask & (1 << 8))) != 0)
 							{
-								int sfll = sind;
+								int flags = sind;
 								sind += 32;
 								for (int vvm = 0; vvm < 128; vvm++)
 								{
-									if ((R[sfll + vvm / 8] & (1 << (vvm & 7))) != 0)
+									if ((R[flags + vvm / 8] & (1 << (vvm & 7))) != 0)
 									{
 										alphas[vvm] = BitConverter.ToSingle(R, sind);
 										sind += 4;
@@ -912,11 +912,11 @@ public class Vup : MonoBehaviour
 							}
 							if (((mask & (1 << 9))) != 0)
 							{
-								int sfeee = sind;
+								int flags = sind;
 								sind += 32;
 								for (int vvmb = 0; vvmb < 128; vvmb++)
 								{
-									if ((R[sfeee + vvmb / 8] & (1 << (vvmb & 7))) != 0)
+									if ((R[flags + vvmb / 8] & (1 << (vvmb & 7))) != 0)
 									{
 										cols[vvmb] = BitConverter.ToUInt32(R, sind); sind += 4;
 									}
@@ -936,15 +936,15 @@ public class Vup : MonoBehaviour
 							}
 							if (((mask & (1 << 13))) != 0)
 							{
-								ushort hhhd = BitConverter.ToUInt16(R, sind); ostyl = (short)hhhd; sind += 2;
-								if (hhhd != 0)
+								ushort styl = BitConverter.ToUInt16(R, sind); ostyl = (short)styl; sind += 2;
+								if (styl != 0)
 								{
 									ustle = BitConverter.ToSingle(R, sind); sind += 4;
 									vstle = BitConverter.ToSingle(R, sind);
 									sind += 4;
 								}
 							}
-							ind += TT;
+							ind += reclen;
 						}
 						else
 						{
@@ -982,7 +982,7 @@ public class Vup : MonoBehaviour
 							ostyl = BitConverter.ToInt16(R, sind); sind += 2;
 							ustle = BitConverter.ToSingle(R, sind); sind += 4;
 							vstle = BitConverter.ToSingle(R, sind); sind += 4;
-							ind += TT;
+							ind += reclen;
 						}
 						if (iparentid < -1 || iparentid >= _childof.Length)
 						{
@@ -1063,8 +1063,8 @@ public class Vup : MonoBehaviour
 								visibles[objindex] = vvisble;
 								if (nonpos == true || norot == true)
 								{
-									Quaternion vvqaa = new Quaternion(BHX, BHY, -BHZ, RX);
-									PG[objindex].transform.localRotation = vvqaa;
+									Quaternion rotation = new Quaternion(BHX, BHY, -BHZ, RX);
+									PG[objindex].transform.localRotation = rotation;
 									PG[objindex].transform.localPosition = new Vector3(FX / GSCALE, FY / GSCALE, FZ / GSCALE);
 									G[objindex].transform.localPosition = new Vector3(RY / GSCALE, RZ / GSCALE, SS / GSCALE);
 
@@ -1194,20 +1194,20 @@ public class Vup : MonoBehaviour
 				if (Physics.Raycast(ray, out hit))
 				{
 					clicked = hit.transform.parent.GetComponent<vupobj>().num;
-					float awd = hit.distance;
+					float distance = hit.distance;
 
-					Vector3 ggl = ray.GetPoint(awd - 10);
-					Vector3 ygg = ray.GetPoint(awd + 10);
-					ygg = master.transform.InverseTransformPoint(ygg);
-					ygg.x *= GSCALE;
-					ygg.y *= GSCALE;
-					ygg.z *= GSCALE;
-					ggl = master.transform.InverseTransformPoint(ggl);
-					ggl.x *= GSCALE;
-					ggl.y *= GSCALE;
-					ggl.z *= GSCALE;
-					RayP0 = ggl;
-					RayP1 = ygg;
+					Vector3 near = ray.GetPoint(distance - 10);
+					Vector3 far = ray.GetPoint(distance + 10);
+					far = master.transform.InverseTransformPoint(far);
+					far.x *= GSCALE;
+					far.y *= GSCALE;
+					far.z *= GSCALE;
+					near = master.transform.InverseTransformPoint(near);
+					near.x *= GSCALE;
+					near.y *= GSCALE;
+					near.z *= GSCALE;
+					RayP0 = near;
+					RayP1 = far;
 
 
 
@@ -1218,26 +1218,26 @@ public class Vup : MonoBehaviour
 		else
 		{
 			RaycastHit hit;
-			Vector2 ccv = new Vector2(Screen.width / 2, Screen.height / 2);
+			Vector2 centre = new Vector2(Screen.width / 2, Screen.height / 2);
 
-			Ray ray = Camera.main.ScreenPointToRay(ccv);
+			Ray ray = Camera.main.ScreenPointToRay(centre);
 			if (Physics.Raycast(ray, out hit))
 			{
 				mouseover = hit.transform.parent.GetComponent<vupobj>().num;
-				float awd = hit.distance;
+				float distance = hit.distance;
 
-				Vector3 ggl = ray.GetPoint(awd - 10);
-				Vector3 ygg = ray.GetPoint(awd + 10);
-				ygg = master.transform.InverseTransformPoint(ygg);
-				ygg.x *= GSCALE;
-				ygg.y *= GSCALE;
-				ygg.z *= GSCALE;
-				ggl = master.transform.InverseTransformPoint(ggl);
-				ggl.x *= GSCALE;
-				ggl.y *= GSCALE;
-				ggl.z *= GSCALE;
-				RayP0 = ggl;
-				RayP1 = ygg;
+				Vector3 near = ray.GetPoint(distance - 10);
+				Vector3 far = ray.GetPoint(distance + 10);
+				far = master.transform.InverseTransformPoint(far);
+				far.x *= GSCALE;
+				far.y *= GSCALE;
+				far.z *= GSCALE;
+				near = master.transform.InverseTransformPoint(near);
+				near.x *= GSCALE;
+				near.y *= GSCALE;
+				near.z *= GSCALE;
+				RayP0 = near;
+				RayP1 = far;
 				Debug.Log(hit.transform.parent.name);
 			}
 		}
@@ -1325,17 +1325,17 @@ public class Vup : MonoBehaviour
 		}
 		if (phase == 4)
 		{
-			int xu = preparetosend();
-			tcpsend(xu);
+			int len = preparetosend();
+			tcpsend(len);
 		}
 	}
 
 	void OnGUI()
 	{
-		GUIStyle cco = new GUIStyle();
-		cco.alignment = TextAnchor.MiddleCenter;
-		cco.fontSize = 50;
-		GUI.Box(new Rect(0, 0, Screen.width / 2, Screen.height / 2), txt, cco);
+		GUIStyle style = new GUIStyle();
+		style.alignment = TextAnchor.MiddleCenter;
+		style.fontSize = 50;
+		GUI.Box(new Rect(0, 0, Screen.width / 2, Screen.height / 2), txt, style);
 	}
 
 	void OnDestroy()
