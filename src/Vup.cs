@@ -60,7 +60,7 @@ public class Vup : MonoBehaviour
 	private uint MAXBLOCKLEN = 1024 * 4; // MUST match with server MAXBLOCKLEN
 	private int _rtcpphase = 0, pleaseprocessread = 0;
 	private uint _rlen = 0, lastfnum = 0, lastenum = 0, nlastenum = 0;
-	private int GG = 0, GGG = 0, LL = 0, _trlen = 0, TT = 0;
+	private int nreads = 0, GGG = 0, LL = 0, _trlen = 0, rstart = 0;
 
 
 
@@ -68,7 +68,7 @@ public class Vup : MonoBehaviour
 	private GameObject master = null;
 	private GameObject vupatstart = null;
 	private uint tcprlen = 0;
-	private int ntrintovurt = 0, _nobjs;
+	private int nframes = 0, _nobjs;
 	private short[] selectables;
 	private short[] pickables;
 	private short[] visibles;
@@ -195,7 +195,7 @@ public class Vup : MonoBehaviour
 							{
 								_rlen = BitConverter.ToUInt32(RB, 8);
 								R = new byte[_rlen];
-								_rtcpphase = 1; offset = 12; LRB -= 12; rpos = 0; TT = System.Environment.TickCount;
+								_rtcpphase = 1; offset = 12; LRB -= 12; rpos = 0; rstart = System.Environment.TickCount;
 							}
 							else
 							{
@@ -227,7 +227,7 @@ public class Vup : MonoBehaviour
 							{
 								if (pleaseprocessread == 0)
 								{
-									GG++;
+									nreads++;
 									_trlen += (int)_rlen;
 									if (lastenum != 1)
 									{
@@ -241,7 +241,7 @@ public class Vup : MonoBehaviour
 							}
 							else
 							{
-								if (System.Environment.TickCount - TT > 5000) // 5 sec expire
+								if (System.Environment.TickCount - rstart > 5000) // 5 sec expire
 								{
 									_rtcpphase = 0; LRB = 0;
 								}
@@ -796,8 +796,8 @@ public class Vup : MonoBehaviour
 			{
 				if (R[ind + 1] == 85)
 				{
-					if (debugmess) debugmess.text = ntrintovurt.ToString();
-					ntrintovurt++;
+					if (debugmess) debugmess.text = nframes.ToString();
+					nframes++;
 					ind += 4; // "@Y" tag size
 					int SIZE = BitConverter.ToInt32(R, ind + 4);
 					uint FRAMEHEADER = BitConverter.ToUInt32(R, ind + 8);
