@@ -226,9 +226,16 @@ public class VupTests : IDisposable
         Load();
         server.Stop();
         System.Threading.Thread.Sleep(200);
-        TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
-        System.Threading.Thread.Sleep(500);
-        Assert.True((Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalMilliseconds < 250);
+        // A receive that re-arms on the closed socket keeps a core busy in every window; the quietest of three
+        // windows leaves out a burst of other work such as the JIT's.
+        double quietest = double.MaxValue;
+        for (int i = 0; i < 3; i++)
+        {
+            TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+            System.Threading.Thread.Sleep(200);
+            quietest = Math.Min(quietest, (Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalMilliseconds);
+        }
+        Assert.True(quietest < 100, quietest.ToString());
     }
 
     [Fact]
