@@ -15,6 +15,10 @@ public class VupTests : IDisposable
     Vup vup;
     SceneServer server;
 
+    // Unity runs Update on its main thread; here the test runs it on a pool thread, and vup_nconnect spins there
+    // while its receive callbacks need pool threads of their own, within the viewer's one-second timeouts.
+    static VupTests() => System.Threading.ThreadPool.SetMinThreads(8, 8);
+
     public VupTests()
     {
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
