@@ -189,13 +189,13 @@ public class newmenu : MonoBehaviour {
     /// </summary>
     void hideallsif413()
     {
-        int count = sif413childs.Count, dbg=0;
+        int count = sif413childs.Count;
         for (int k = 0; k < count; k++)
         {
             Renderer r = sif413childs[k].GetComponent<Renderer>();
-            if (r) { r.enabled = false; dbg++; }
+            if (r) { r.enabled = false; }
             Renderer r2 = sif413childs[k].GetComponentInChildren<Renderer>();
-            if (r2) { r2.enabled = false; dbg++; }
+            if (r2) { r2.enabled = false; }
         }
     }
 
