@@ -42,12 +42,8 @@ public class VupTests : IDisposable
         server.Stop();
         // Frames take what the viewer still holds, so its receive callback reaches the closed socket and ends
         // instead of waiting on an Update that no longer runs, which would hold a pool thread for later tests.
-        Stopwatch sw = Stopwatch.StartNew();
-        for (int calm = 0; calm < 10 && sw.ElapsedMilliseconds < 5000; calm = Field<int>(vup, "pleaseprocessread") == 0 && Field<uint>(vup, "LRB") < 12 ? calm + 1 : 0)
-        {
-            Host.Frame();
-            System.Threading.Thread.Sleep(5);
-        }
+        int calm = 0;
+        FramesUntil(() => (calm = Field<int>(vup, "pleaseprocessread") == 0 && Field<uint>(vup, "LRB") < 12 ? calm + 1 : 0) >= 10);
     }
 
     void Serve(string folder)
